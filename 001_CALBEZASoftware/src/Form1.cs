@@ -362,7 +362,7 @@ namespace _CALBEZA_Software
 			catch( System.Exception ) {}
 		}
 
-		private void ImportWorker_OnEvent( object sender, NotificationArgs e )
+		private void ImportWorker_OnEvent( object sender, NotificationEventArgs e )
 		{
 			MessageBox.Show( e.Folder + " notification.", "Notification Event", MessageBoxButtons.OK, MessageBoxIcon.Information );
 		}

@@ -38,6 +38,7 @@ namespace _CALBEZA_Software
                 string[] itemString = { folder.Folder, folder.FilenameMask, folder.NotifyEmailAddress, folder.IncludeSubDirs.ToString(), folder.PluginDll };
                 ListViewItem newItem = new ListViewItem(itemString);
                 listViewFolders.Items.Add(newItem);
+                _IsDirty = true;
             }
         }
 
@@ -93,6 +94,7 @@ namespace _CALBEZA_Software
             // The rows replace the folder list as a whole, so an empty view passes an empty list.
             // Setup must be assigned before any save.
             Setup.UpdateFolders(folders);
+            _IsDirty = false;
 
             return 0;
         }
@@ -124,6 +126,7 @@ namespace _CALBEZA_Software
                             else
                                 listViewFolders.Items[i].SubItems[3].Text = "False";
                             listViewFolders.Items[i].SubItems[4].Text = formFolder.PluginDll;
+                            _IsDirty = true;
                         }
                     }
                 }
@@ -159,6 +162,7 @@ namespace _CALBEZA_Software
                     if (listViewFolders.Items[i].Selected)
                     {
                         listViewFolders.Items[i].Remove();
+                        _IsDirty = true;
                         // Step back after a removal, because Remove shifts the following rows down
                         // one place; without it the row right after each removed one would be
                         // skipped.

@@ -16,6 +16,7 @@ namespace _CALBEZA_Software
     public class NotificationEventArgs : EventArgs
     {
         public DateTime DateTime;
+        public string Folder;
 
         public string DateTimeStr
         {
@@ -165,7 +166,7 @@ namespace _CALBEZA_Software
             _License.Server = _SetupInfo.LicenseServer;
             _License.Token = _SetupInfo.LicenseToken;
 
-            if (_License.Validate() != _CALBEZA_License.RESULT_OK)
+            if (_License.Validate() != _CALBEZA_License.ResultCode.OK)
             {
                 _CALBEZA.Log(_ThisApp, _CALBEZA.EventCode.License, _CALBEZA.AppLogin, "License Error: " + _License.LastErrorStr);
                 _LicenseWasValid = false;
@@ -265,7 +266,7 @@ namespace _CALBEZA_Software
                     }
                 }
 
-                if (_License.Validate() != _CALBEZA_License.RESULT_OK)
+                if (_License.Validate() != _CALBEZA_License.ResultCode.OK)
                 {
                     if (_LicenseWasValid)
                     {
@@ -442,7 +443,7 @@ namespace _CALBEZA_Software
                 // entry follows it.
                 _CALBEZA.Log(_ThisApp, _CALBEZA.EventCode.General, _CALBEZA.AppLogin, "<" + e.Name + "> Notification sent to <" + emailValues.ToAddress + ">. Author: " + author);
                 _CALBEZA_Email email = new _CALBEZA_Email(emailValues);
-                if (email.Send() != _CALBEZA_Email.Result.OK)
+                if (email.Send() != _CALBEZA_Email.ResultCode.OK)
                 {
                     _CALBEZA.Log(_ThisApp, _CALBEZA.EventCode.General, _CALBEZA.AppLogin, "Email error! " + email.LastResultStr);
                 }

@@ -29,6 +29,7 @@ namespace _CALBEZA_Software
             this.eventLog1 = new System.Diagnostics.EventLog();
             this.eventLog1.BeginInit();
             this.ServiceName = "norvaRia";
+            this.CanPauseAndContinue = true;
             this.eventLog1.EndInit();
         }
     }
