@@ -319,7 +319,7 @@ namespace _CALBEZA_Software
 					MessageBox.Show( "License error!\n\n" + _License.LastErrorStr, "License Error", MessageBoxButtons.OK, MessageBoxIcon.Warning );
 					_CALBEZA.Log( _ThisApp, _CALBEZA.EventCode.License, _CALBEZA.AppLogin, _License.Server+": "+_License.LastErrorStr );
 				}
-				this.Text = "CALBEZA Software -"+_ThisAppStr+" [Unlicensed]";
+				this.Text = "CALBEZA Software - "+_ThisAppStr+" [Unlicensed]";
 				this.timerLicense.Interval = 60 * 1000;		// 60 seconds
 				_LicenseWasValid = false;
 			}

@@ -1,0 +1,51 @@
+extern alias norvaria;
+using System;
+using System.IO;
+using System.Linq;
+using netDumbster.smtp;
+using Xunit;
+using Service = norvaria::_CALBEZA_Software._norvaRia;
+
+/// <summary>
+/// norvaRia as mono-service runs it: the service's OnStart starts the worker, files dropped into
+/// the watched folder are mailed, and pause, continue and stop write their event-log entries.
+/// </summary>
+public class ServiceTests : StoreTest
+{
+    [Fact]
+    public void Service_mails_new_files_within_the_trial_and_logs_its_life_cycle()
+    {
+        string eventLog = Path.Combine(Folder, "eventlog");
+        Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+        Service service = new Service();
+        using (SimpleSmtpServer smtp = SimpleSmtpServer.Start(FreePort()))
+        {
+            string watched = ConfigureRun(smtp.Configuration.Port);
+            Call(service, "OnStart", new object[] { new string[0] });
+            Assert.True(WaitFor(() => Events().Contains("General: Monitoring " + watched)));
+            Assert.Contains("License: License not valid.", Events());
+
+            File.WriteAllBytes(Path.Combine(watched, "a.dss"), Dss("DRSMITH", 4711, "000230", "Letter"));
+            Assert.True(WaitFor(() => smtp.ReceivedEmailCount == 1));
+            File.WriteAllText(Path.Combine(watched, "b.xml"), PhilipsXml);
+            Assert.True(WaitFor(() => smtp.ReceivedEmailCount == 2));
+            File.WriteAllBytes(Path.Combine(watched, "c.dss"), Dss("DRSMITH", 4712, "000010", ""));
+            Assert.True(WaitFor(() => Events().Contains("General: <c.dss> License required for additional notifications.")));
+
+            Func<string, string> body = subject => smtp.ReceivedEmail.Single(m => m.Headers["Subject"] == subject).MessageParts[0].BodyData;
+            Assert.Contains("Job 4711 (Letter, 00:02:30) dept %Philips:Department%", body("New a.dss by DRSMITH"));
+            Assert.Contains("Job %DSS:JobNbr% (%DSS:WorkType%, %DSS:Length%) dept Cardiology", body("New b.xml by DRSMITH"));
+            Assert.Contains("General: <a.dss> Notification sent to <typist@example.com>. Author: DRSMITH", Events());
+            Assert.Equal(2, smtp.ReceivedEmailCount);
+        }
+
+        Call(service, "OnPause");
+        Call(service, "OnContinue");
+        Call(service, "OnStop");
+        string entries = string.Join("\n", Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+        foreach (string entry in new[] { "WelroNix Starting", "WelroNix Pausing", "WelroNix Continuing", "WelroNix Stopping" })
+        {
+            Assert.Contains(entry, entries);
+        }
+    }
+}
