@@ -38,7 +38,6 @@ namespace _CALBEZA_Software
                 string[] itemString = { folder.Folder, folder.FilenameMask, folder.NotifyEmailAddress, folder.IncludeSubDirs.ToString(), folder.PluginDll };
                 ListViewItem newItem = new ListViewItem(itemString);
                 listViewFolders.Items.Add(newItem);
-                _IsDirty = true;
             }
         }
 
@@ -150,6 +149,7 @@ namespace _CALBEZA_Software
                 string[] itemString = { formFolder.FolderName, formFolder.Mask, formFolder.Email, formFolder.IncludeSubDirs.ToString(), formFolder.PluginDll };
                 ListViewItem newItem = new ListViewItem(itemString);
                 listViewFolders.Items.Add(newItem);
+                _IsDirty = true;
             }
         }
 

@@ -76,7 +76,7 @@ public class ObviZaTests : StoreTest
     }
 
     [Fact]
-    public void Setup_dialog_New_then_Save_and_Exit_stores_the_folder_and_Cancel_after_Discard_asks()
+    public void Setup_dialog_New_then_Save_and_Exit_stores_the_folder_and_Cancel_asks_only_after_a_change()
     {
         AnswerDialogs(f =>
         {
@@ -102,14 +102,19 @@ public class ObviZaTests : StoreTest
         _CALBEZA_FolderMonitor saved = read.FolderList.Single();
         Assert.Equal(new object[] { "/data/in", "*.dss", "typist@example.com", true, "" }, new object[] { saved.Folder, saved.FilenameMask, saved.NotifyEmailAddress, saved.IncludeSubDirs, saved.PluginDll });
 
-        FormSetup again = new FormSetup { Setup = read };
-        again.Show();
-        ListView list = Field<ListView>(again, "listViewFolders");
-        Assert.Equal("/data/in", list.Items[0].Text);
+        FormSetup unchanged = new FormSetup { Setup = read };
+        unchanged.Show();
+        Assert.Equal("/data/in", Field<ListView>(unchanged, "listViewFolders").Items[0].Text);
+        Field<Button>(unchanged, "buttonCancel").PerformClick();
+        Assert.False(unchanged.Visible);
+
+        FormSetup discarded = new FormSetup { Setup = read };
+        discarded.Show();
+        ListView list = Field<ListView>(discarded, "listViewFolders");
         list.Items[0].Selected = true;
-        Field<Button>(again, "buttonDiscard").PerformClick();
+        Field<Button>(discarded, "buttonDiscard").PerformClick();
         Assert.Empty(list.Items);
-        Field<Button>(again, "buttonCancel").PerformClick();
+        Field<Button>(discarded, "buttonCancel").PerformClick();
         Assert.Equal(new[] { "Folder", "Leave?" }, Dialogs);
         Assert.Equal(1, Store.GetIntSetting(2, "FolderCount", "", 0));
     }
