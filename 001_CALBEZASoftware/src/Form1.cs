@@ -720,6 +720,13 @@ namespace _CALBEZA_Software
 
 		private void userGuideToolStripMenuItem_Click( object sender, EventArgs e )
 		{
+			// Mono 6.8 on Linux can't shell-execute an address (it never reaches xdg-open), so the
+			// address is handed to xdg-open directly there.
+			if( Environment.OSVersion.Platform == PlatformID.Unix )
+			{
+				System.Diagnostics.Process.Start( "xdg-open", "https://www.docs.example/documents/obviza-user-guide-1-0.php" );
+				return;
+			}
 			System.Diagnostics.Process.Start( "https://www.docs.example/documents/obviza-user-guide-1-0.php" );
 
 		}

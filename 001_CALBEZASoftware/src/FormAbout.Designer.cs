@@ -51,6 +51,7 @@ namespace _CALBEZA_Software {
             this.textBoxFeatures.Name = "textBoxFeatures";
             this.textBoxFeatures.ReadOnly = true;
             this.textBoxFeatures.Size = new Size(344, 80);
+            this.textBoxFeatures.TabStop = false;
             this.buttonOk.DialogResult = DialogResult.OK;
             this.buttonOk.Location = new Point(297, 240);
             this.buttonOk.Name = "buttonOk";

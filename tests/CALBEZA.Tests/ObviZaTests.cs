@@ -140,8 +140,12 @@ public class ObviZaTests : StoreTest
     }
 
     [Fact]
-    public void About_shows_version_key_validity_and_the_trial_features()
+    public void User_Guide_hands_its_address_to_xdg_open_and_About_shows_version_key_validity_and_features()
     {
+        string xdgOpen = Path.Combine(Folder, "xdg-open");
+        File.WriteAllText(xdgOpen, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+        Process.Start("chmod", "+x \"" + xdgOpen + "\"").WaitForExit();
+        Environment.SetEnvironmentVariable("PATH", Folder + ":" + Environment.GetEnvironmentVariable("PATH"));
         Set("LicenseKey", "TEST-KEY");
         Set("LicenseServer", LicenseServer);
         string about = "";
@@ -150,6 +154,9 @@ public class ObviZaTests : StoreTest
             if (f is FormAbout) about = AllText(f);
             return false;
         });
+        Click(form, "userGuideToolStripMenuItem");
+        Assert.True(WaitFor(() => File.Exists(xdgOpen + ".args") && File.ReadAllText(xdgOpen + ".args").Length > 0));
+        Assert.Equal("https://www.docs.example/documents/obviza-user-guide-1-0.php\n", File.ReadAllText(xdgOpen + ".args"));
         Click(form, "aboutToolStripMenuItem");
         foreach (string text in new[] { "ObviZa", "Version 1.0.0", "License Key: TEST-KEY", "License not valid", "Maximum Folders: 1", "Maximum Authors: 1", "Allow Subdirs: False", "Allow Plugin: False" })
         {
