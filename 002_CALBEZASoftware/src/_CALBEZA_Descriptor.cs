@@ -53,44 +53,52 @@ namespace _CALBEZA_Software
     }
 
     /// <summary>
-    /// A Philips descriptor: root element PhilipsDescriptor, author in the AuthorId field.
+    /// A descriptor whose author is one of its fields; the two formats below differ in their root
+    /// element and the author's field.
     /// </summary>
-    public class _CALBEZA_PhilipsXmlFile
+    public abstract class _CALBEZA_AuthorFieldXmlFile
     {
-        private const string RootName = "PhilipsDescriptor";
         public string AuthorId;
         public List<_CALBEZA_Metadata> MetaDataList;
+
+        protected _CALBEZA_AuthorFieldXmlFile(string pathname, string rootName, string authorField)
+        {
+            MetaDataList = _CALBEZA_Metadata.Fields(_CALBEZA_Metadata.Root(pathname, rootName));
+            AuthorId = _CALBEZA_Metadata.Field(MetaDataList, authorField);
+        }
+    }
+
+    /// <summary>
+    /// A Philips descriptor: root element PhilipsDescriptor, author in the AuthorId field.
+    /// </summary>
+    public class _CALBEZA_PhilipsXmlFile : _CALBEZA_AuthorFieldXmlFile
+    {
+        private const string RootName = "PhilipsDescriptor";
 
         public static bool IsDescriptor(string pathname)
         {
             return (_CALBEZA_Metadata.Root(pathname, RootName) != null);
         }
 
-        public _CALBEZA_PhilipsXmlFile(string pathname)
+        public _CALBEZA_PhilipsXmlFile(string pathname) : base(pathname, RootName, "AuthorId")
         {
-            MetaDataList = _CALBEZA_Metadata.Fields(_CALBEZA_Metadata.Root(pathname, RootName));
-            AuthorId = _CALBEZA_Metadata.Field(MetaDataList, "AuthorId");
         }
     }
 
     /// <summary>
     /// A Dataworxs descriptor: root element DwxDescriptor, author in the Author field.
     /// </summary>
-    public class _CALBEZA_DWxXmlFile
+    public class _CALBEZA_DWxXmlFile : _CALBEZA_AuthorFieldXmlFile
     {
         private const string RootName = "DwxDescriptor";
-        public string AuthorId;
-        public List<_CALBEZA_Metadata> MetaDataList;
 
         public static bool IsDescriptor(string pathname)
         {
             return (_CALBEZA_Metadata.Root(pathname, RootName) != null);
         }
 
-        public _CALBEZA_DWxXmlFile(string pathname)
+        public _CALBEZA_DWxXmlFile(string pathname) : base(pathname, RootName, "Author")
         {
-            MetaDataList = _CALBEZA_Metadata.Fields(_CALBEZA_Metadata.Root(pathname, RootName));
-            AuthorId = _CALBEZA_Metadata.Field(MetaDataList, "Author");
         }
     }
 
