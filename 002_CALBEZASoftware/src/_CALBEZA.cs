@@ -25,14 +25,23 @@ namespace _CALBEZA_Software
 
         public string AppLogin { get; set; } = "";
 
+        /// <summary>
+        /// The folder whose store already has its tables, so they are made once, not on every call.
+        /// </summary>
+        private static string _TablesMadeIn;
+
         private SqliteConnection Open()
         {
             Directory.CreateDirectory(DataFolder);
             SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(DataFolder, "CALBEZA.db"));
             connection.Open();
-            Execute(connection, "CREATE TABLE IF NOT EXISTS Apps (App INTEGER PRIMARY KEY, Name TEXT);"
-                + "CREATE TABLE IF NOT EXISTS Settings (App INTEGER, AuxKey TEXT, Key TEXT, Value TEXT, PRIMARY KEY (App, AuxKey, Key));"
-                + "CREATE TABLE IF NOT EXISTS Events (Time TEXT, App INTEGER, Code TEXT, User TEXT, Message TEXT);");
+            if (_TablesMadeIn != DataFolder)
+            {
+                Execute(connection, "CREATE TABLE IF NOT EXISTS Apps (App INTEGER PRIMARY KEY, Name TEXT);"
+                    + "CREATE TABLE IF NOT EXISTS Settings (App INTEGER, AuxKey TEXT, Key TEXT, Value TEXT, PRIMARY KEY (App, AuxKey, Key));"
+                    + "CREATE TABLE IF NOT EXISTS Events (Time TEXT, App INTEGER, Code TEXT, User TEXT, Message TEXT);");
+                _TablesMadeIn = DataFolder;
+            }
             return (connection);
         }
 
