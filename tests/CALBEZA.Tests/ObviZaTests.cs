@@ -122,9 +122,7 @@ public class ObviZaTests : StoreTest
     [Fact]
     public void Manager_menus_start_the_configured_program_with_the_app_or_show_an_error_box()
     {
-        string script = Path.Combine(Folder, "mgr.sh");
-        File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
-        Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
+        string script = RecordingScript("mgr.sh");
         Environment.SetEnvironmentVariable("CALBEZA_TEST_FOLDER", Folder);
         Set("SettingsMgr", "%CALBEZA_TEST_FOLDER%/mgr.sh");
         Set("EventMgr", Path.Combine(Folder, "missing"));
@@ -133,8 +131,7 @@ public class ObviZaTests : StoreTest
         Form1 form = Start(f => false);
 
         Click(form, "settingManagerToolStripMenuItem");
-        Assert.True(WaitFor(() => File.Exists(script + ".args") && File.ReadAllText(script + ".args").Length > 0));
-        Assert.Equal("--app 2\n", File.ReadAllText(script + ".args"));
+        Assert.Equal("--app 2\n", ArgumentsOf(script));
         Click(form, "viewEventLogToolStripMenuItem");
         Assert.Equal(new[] { "License Error", "ObviZa" }, Dialogs);
     }
@@ -142,9 +139,7 @@ public class ObviZaTests : StoreTest
     [Fact]
     public void User_Guide_hands_its_address_to_xdg_open_and_About_shows_version_key_validity_and_features()
     {
-        string xdgOpen = Path.Combine(Folder, "xdg-open");
-        File.WriteAllText(xdgOpen, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
-        Process.Start("chmod", "+x \"" + xdgOpen + "\"").WaitForExit();
+        string xdgOpen = RecordingScript("xdg-open");
         Environment.SetEnvironmentVariable("PATH", Folder + ":" + Environment.GetEnvironmentVariable("PATH"));
         Set("LicenseKey", "TEST-KEY");
         Set("LicenseServer", LicenseServer);
@@ -155,8 +150,7 @@ public class ObviZaTests : StoreTest
             return false;
         });
         Click(form, "userGuideToolStripMenuItem");
-        Assert.True(WaitFor(() => File.Exists(xdgOpen + ".args") && File.ReadAllText(xdgOpen + ".args").Length > 0));
-        Assert.Equal("https://www.docs.example/documents/obviza-user-guide-1-0.php\n", File.ReadAllText(xdgOpen + ".args"));
+        Assert.Equal("https://www.docs.example/documents/obviza-user-guide-1-0.php\n", ArgumentsOf(xdgOpen));
         Click(form, "aboutToolStripMenuItem");
         foreach (string text in new[] { "ObviZa", "Version 1.0.0", "License Key: TEST-KEY", "License not valid", "Maximum Folders: 1", "Maximum Authors: 1", "Allow Subdirs: False", "Allow Plugin: False" })
         {

@@ -126,6 +126,22 @@ public abstract class StoreTest : IDisposable
         return watched;
     }
 
+    /// <summary>A program in the test's folder that writes the arguments it is started with.</summary>
+    protected string RecordingScript(string name)
+    {
+        string pathname = Path.Combine(Folder, name);
+        File.WriteAllText(pathname, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+        Process.Start("chmod", "+x \"" + pathname + "\"").WaitForExit();
+        return pathname;
+    }
+
+    /// <summary>The arguments the recording script was started with, once it has written them.</summary>
+    protected static string ArgumentsOf(string script)
+    {
+        Xunit.Assert.True(WaitFor(() => File.Exists(script + ".args") && File.ReadAllText(script + ".args").Length > 0));
+        return File.ReadAllText(script + ".args");
+    }
+
     protected static byte[] Dss(string author, uint job, string length, string workType)
     {
         byte[] header = new byte[1024];
