@@ -31,7 +31,7 @@ namespace _CALBEZA_Software
 
     /// <summary>
     /// Runs DoProcessing on its own thread: starts the folder watchers, then rechecks the licence
-    /// until a stop is requested. Suspended is only a flag that DoProcessing never reads.
+    /// until a stop is requested. Setting Suspended pauses or resumes it, as Pause() and Resume() do.
     /// </summary>
     public class NotificationThread
     {
@@ -44,7 +44,7 @@ namespace _CALBEZA_Software
         public bool Suspended
         {
             get { return (_Suspended); }
-            set { _Suspended = value; }
+            set { _Suspended = value; _PausePending = value; }
         }
 
         private _CALBEZA _CALBEZA = new _CALBEZA();

@@ -8,7 +8,8 @@ using Service = norvaria::_CALBEZA_Software._norvaRia;
 
 /// <summary>
 /// norvaRia as mono-service runs it: the service's OnStart starts the worker, files dropped into
-/// the watched folder are mailed, and pause, continue and stop write their event-log entries.
+/// the watched folder are mailed, pause and continue reach the worker, and pause, continue and
+/// stop write their event-log entries.
 /// </summary>
 public class ServiceTests : StoreTest
 {
@@ -22,6 +23,9 @@ public class ServiceTests : StoreTest
         {
             string watched = ConfigureRun(smtp.Configuration.Port);
             Call(service, "OnStart", new object[] { new string[0] });
+            // Paused before the worker's first pass, which logs it and then sleeps a minute; the
+            // watchers go on mailing meanwhile.
+            Call(service, "OnPause");
             Assert.True(WaitFor(() => Events().Contains("General: Monitoring " + watched)));
             Assert.Contains("License: License not valid.", Events());
 
@@ -39,8 +43,9 @@ public class ServiceTests : StoreTest
             Assert.Equal(2, smtp.ReceivedEmailCount);
         }
 
-        Call(service, "OnPause");
+        Assert.True(WaitFor(() => Events().Contains("General: Paused"), 130000));
         Call(service, "OnContinue");
+        Assert.True(WaitFor(() => Events().Contains("General: Resumed"), 70000));
         Call(service, "OnStop");
         string entries = string.Join("\n", Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
         foreach (string entry in new[] { "WelroNix Starting", "WelroNix Pausing", "WelroNix Continuing", "WelroNix Stopping" })

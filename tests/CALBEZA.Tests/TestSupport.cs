@@ -62,10 +62,10 @@ public abstract class StoreTest : IDisposable
     }
 
     /// <summary>Pumps the window messages until the condition holds or 15 s pass.</summary>
-    protected static bool WaitFor(Func<bool> condition)
+    protected static bool WaitFor(Func<bool> condition, int milliseconds = 15000)
     {
         Stopwatch watch = Stopwatch.StartNew();
-        while (!condition() && watch.ElapsedMilliseconds < 15000)
+        while (!condition() && watch.ElapsedMilliseconds < milliseconds)
         {
             Application.DoEvents();
             Thread.Sleep(50);
