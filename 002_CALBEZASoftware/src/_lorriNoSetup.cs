@@ -244,6 +244,7 @@ namespace _CALBEZA_Software
                 _CALBEZA.SetStringSetting(_ThisApp, AuxKeyStr, SectionStr + "NotifyEmail", FolderList[i - 1].NotifyEmailAddress);
                 _CALBEZA.SetStringSetting(_ThisApp, AuxKeyStr, SectionStr + "PluginDll", FolderList[i - 1].PluginDll);
             }
+            this.FolderList = FolderList;
 
 
             return (_CALBEZA.Result.OK);

@@ -76,7 +76,7 @@ public class ObviZaTests : StoreTest
     }
 
     [Fact]
-    public void Setup_dialog_New_then_Save_and_Exit_stores_the_folder_and_Cancel_asks_only_after_a_change()
+    public void Setup_dialog_New_then_Save_and_Exit_stores_the_folder_the_reopened_dialog_lists_it_and_Cancel_asks_only_after_a_change()
     {
         AnswerDialogs(f =>
         {
@@ -102,13 +102,13 @@ public class ObviZaTests : StoreTest
         _CALBEZA_FolderMonitor saved = read.FolderList.Single();
         Assert.Equal(new object[] { "/data/in", "*.dss", "typist@example.com", true, "" }, new object[] { saved.Folder, saved.FilenameMask, saved.NotifyEmailAddress, saved.IncludeSubDirs, saved.PluginDll });
 
-        FormSetup unchanged = new FormSetup { Setup = read };
+        FormSetup unchanged = new FormSetup { Setup = setup };
         unchanged.Show();
         Assert.Equal("/data/in", Field<ListView>(unchanged, "listViewFolders").Items[0].Text);
         Field<Button>(unchanged, "buttonCancel").PerformClick();
         Assert.False(unchanged.Visible);
 
-        FormSetup discarded = new FormSetup { Setup = read };
+        FormSetup discarded = new FormSetup { Setup = setup };
         discarded.Show();
         ListView list = Field<ListView>(discarded, "listViewFolders");
         list.Items[0].Selected = true;
