@@ -29,9 +29,8 @@ namespace _CALBEZA_Software
     /// <summary>
     /// Checks a licence key with the licence server at Server. The request is an HTTP POST of
     /// key, app, version and token; the answer is "name=value" lines: valid (true/false), reason,
-    /// id, token and feature0, feature1, ... When the server does not answer, the check is valid
-    /// only if an earlier valid answer saved an offline copy for the same key and token; Id is then
-    /// -1 and the features come from that copy.
+    /// id, token and feature0, feature1, ... When the server does not answer, the check fails,
+    /// whatever offline copy SaveLicenseValues has written.
     /// </summary>
     public class _CALBEZA_License
     {
@@ -87,15 +86,7 @@ namespace _CALBEZA_Software
             catch (Exception ex)
             {
                 LastErrorStr = ex.Message;
-                try
-                {
-                    _CALBEZA_LicenseValues values = LoadLicenseValues();
-                    Valid = values.Key == Key && values.Token == Token && Key.Length > 0;
-                }
-                catch (Exception)
-                {
-                }
-                return (Valid ? ResultCode.OK : ResultCode.NoAnswer);
+                return (ResultCode.NoAnswer);
             }
 
             if (Answer("valid", "false") != "true")

@@ -64,10 +64,10 @@ public class SharedClassTests : StoreTest
     }
 
     [Fact]
-    public void Validate_without_an_answer_fails_and_an_offline_copy_of_another_key_does_not_pass()
+    public void Validate_without_an_answer_fails_even_with_an_offline_copy_of_the_same_key()
     {
         _CALBEZA_License license = new _CALBEZA_License(2, "1.0.0") { Key = "TEST-KEY", Server = "http://127.0.0.1:" + FreePort() + "/v1/license" };
-        _CALBEZA_LicenseValues saved = new _CALBEZA_LicenseValues("OTHER-KEY");
+        _CALBEZA_LicenseValues saved = new _CALBEZA_LicenseValues("TEST-KEY");
         saved.FeatureList.AddRange(new object[] { 5, 7, true, false });
         license.SaveLicenseValues(saved);
         Assert.Equal(new object[] { 5, 7, true, false }, license.LoadLicenseValues().FeatureList);
