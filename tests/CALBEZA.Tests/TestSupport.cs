@@ -61,7 +61,7 @@ public abstract class StoreTest : IDisposable
         }
     }
 
-    /// <summary>Pumps the window messages until the condition holds or 15 s pass.</summary>
+    /// <summary>Pumps the window messages until the condition holds or the given time (15 s unless told) passes.</summary>
     protected static bool WaitFor(Func<bool> condition, int milliseconds = 15000)
     {
         Stopwatch watch = Stopwatch.StartNew();
