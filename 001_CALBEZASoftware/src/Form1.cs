@@ -369,9 +369,17 @@ namespace _CALBEZA_Software
 
 		private void OnChanged( object source, FileSystemEventArgs e )
 		{
+			// An exception left to a pool thread would end the program, so it is logged here.
 			ThreadPool.QueueUserWorkItem( delegate( object o )
 			{
-				ProcessFile( e, _SetupInfo );
+				try
+				{
+					ProcessFile( e, _SetupInfo );
+				}
+				catch( Exception ea )
+				{
+					LogWorkerEvent( "<"+e.Name+"> Exception! "+ea.Message );
+				}
 			} );
 		}
 

@@ -336,8 +336,19 @@ namespace _CALBEZA_Software
         {
             // By queueing events to separate tasks, the event handler will return as soon as possible to the OS, so the OS will not drop/miss any events.
 
-            // handle this event asynchronously
-            ThreadPool.QueueUserWorkItem(o => ProcessFile(e, _SetupInfo));
+            // handle this event asynchronously; an exception left to a pool thread would end the
+            // service, so it is logged here.
+            ThreadPool.QueueUserWorkItem(o =>
+            {
+                try
+                {
+                    ProcessFile(e, _SetupInfo);
+                }
+                catch (Exception ex)
+                {
+                    _CALBEZA.Log(_ThisApp, _CALBEZA.EventCode.Exception, _CALBEZA.AppLogin, "<" + e.Name + "> Exception! " + ex.Message);
+                }
+            });
         }
 
 
