@@ -273,8 +273,7 @@ namespace _CALBEZA_Software
                         _CALBEZA.Log(_ThisApp, _CALBEZA.EventCode.License, _CALBEZA.AppLogin, _License.Server + ": " + _License.LastErrorStr);
                     }
                     // 60 s before the next recheck after a failure, 900 s (15 min) after a
-                    // success. The sleep is not interrupted, so a stop request can wait up to 15
-                    // min.
+                    // success. The wait is slept a second at a time, so a stop request ends it.
                     delay = 60000;
                     _LicenseWasValid = false;
                 }
@@ -289,7 +288,10 @@ namespace _CALBEZA_Software
                     delay = 900000;
                 }
 
-                Thread.Sleep(delay);
+                for (int waited = 0; (waited < delay) && (_StopPending == false); waited += 1000)
+                {
+                    Thread.Sleep(1000);
+                }
 
             }
 

@@ -8,8 +8,8 @@ using Service = norvaria::_CALBEZA_Software._norvaRia;
 
 /// <summary>
 /// norvaRia as mono-service runs it: the service's OnStart starts the worker, files dropped into
-/// the watched folder are mailed, pause and continue reach the worker, and pause, continue and
-/// stop write their event-log entries.
+/// the watched folder are mailed, pause and continue reach the worker, a stop request ends it
+/// without waiting out its sleep, and pause, continue and stop write their event-log entries.
 /// </summary>
 public class ServiceTests : StoreTest
 {
@@ -46,6 +46,9 @@ public class ServiceTests : StoreTest
         Assert.True(WaitFor(() => Events().Contains("General: Paused"), 130000));
         Call(service, "OnContinue");
         Assert.True(WaitFor(() => Events().Contains("General: Resumed"), 70000));
+        // The worker now waits a minute for its next licence recheck; a stop request ends that.
+        Field<norvaria::_CALBEZA_Software.NotificationThread>(service, "_NotificationThread").RequestStop();
+        Assert.True(WaitFor(() => Events().Contains("AppStopped: ")));
         Call(service, "OnStop");
         string entries = string.Join("\n", Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
         foreach (string entry in new[] { "WelroNix Starting", "WelroNix Pausing", "WelroNix Continuing", "WelroNix Stopping" })
