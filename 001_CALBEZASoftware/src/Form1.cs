@@ -597,14 +597,16 @@ namespace _CALBEZA_Software
         /// <summary>
         /// The folder is matched to the file's directory ignoring case. The first matching entry
         /// decides the result: a plugin may supply the address, but an empty answer, a missing
-        /// method or an exception falls back to that entry's own address. The default address is
-        /// used only when no entry matches, as with a file in a subdirectory.
+        /// method or an exception falls back to that entry's own address. A file in a subdirectory
+        /// matches an entry watched with its subdirectories. The default address is used only when
+        /// no entry matches.
         /// </summary>
         private string GetNotifyAddressForFolder(string targetFolder, string filename, string authorId, string defaultAddress)
         {
             foreach (_CALBEZA_FolderMonitor fmItem in _SetupInfo.FolderList)
             {
-                if (fmItem.Folder.ToLower().Equals(targetFolder.ToLower()))
+                if (fmItem.Folder.ToLower().Equals(targetFolder.ToLower())
+                    || (_LicenseAllowSubdirs && fmItem.IncludeSubDirs && targetFolder.ToLower().StartsWith(fmItem.Folder.ToLower() + Path.DirectorySeparatorChar)))
                 {
                     if (fmItem.PluginDll.Length > 0
                         && _LicenseAllowPlugin

@@ -526,7 +526,8 @@ namespace _CALBEZA_Software
 
         /// <summary>
         /// Compares folder paths case-insensitively, and a trailing separator in the configured
-        /// folder stops it matching. A plug-in returning a non-empty string overrides the folder
+        /// folder stops it matching; a file in a subfolder matches a folder watched with its
+        /// subdirectories. A plug-in returning a non-empty string overrides the folder
         /// address. An empty result, a missing method or an exception falls back to the folder's
         /// NotifyEmailAddress; an empty value there means no mail is sent.
         /// </summary>
@@ -534,7 +535,8 @@ namespace _CALBEZA_Software
         {
             foreach (_CALBEZA_FolderMonitor m in _SetupInfo.FolderList)
             {
-                if (m.Folder.ToLower().Equals(targetFolder.ToLower()))
+                if (m.Folder.ToLower().Equals(targetFolder.ToLower())
+                    || (_LicenseAllowSubdirs && m.IncludeSubDirs && targetFolder.ToLower().StartsWith(m.Folder.ToLower() + Path.DirectorySeparatorChar)))
                 {
                     if ((m.PluginDll.Length > 0) && (_LicenseAllowPlugin) && (System.IO.File.Exists(m.PluginDll)))
                     {
