@@ -270,11 +270,11 @@ namespace _CALBEZA_Software
 						}
 
                         this.watcherArray[n].Filter = _SetupInfo.FolderList[n].FilenameMask;
-                        this.watcherArray[n].EnableRaisingEvents = true;
 
 						this.watcherArray[n].Changed += new FileSystemEventHandler( OnChanged );
 						this.watcherArray[n].Created += new FileSystemEventHandler( OnChanged );
                         this.watcherArray[n].Deleted += new FileSystemEventHandler(OnChanged);
+                        this.watcherArray[n].EnableRaisingEvents = true;
 
 						richTextBox1.AppendText( DateTime.Now.ToString( "yyyy-MM-dd HH:mm:ss" ) + ": Monitoring " + _SetupInfo.FolderList[n].Folder + Environment.NewLine );
 						richTextBox1.SelectionStart = richTextBox1.Text.Length;

@@ -226,12 +226,12 @@ namespace _CALBEZA_Software
                             watcherArray[cnt].IncludeSubdirectories = _SetupInfo.FolderList[cnt].IncludeSubDirs;
                         }
                         watcherArray[cnt].Filter = _SetupInfo.FolderList[cnt].FilenameMask;
-                        // Events are enabled before the handlers are attached, so a file arriving
-                        // in that short gap can go unreported.
-                        watcherArray[cnt].EnableRaisingEvents = true;
                         watcherArray[cnt].Changed += new FileSystemEventHandler(OnChanged);
                         watcherArray[cnt].Created += new FileSystemEventHandler(OnChanged);
                         watcherArray[cnt].Deleted += new FileSystemEventHandler(OnChanged);
+                        // Events are enabled after the handlers are attached, so no file goes
+                        // unreported in between.
+                        watcherArray[cnt].EnableRaisingEvents = true;
                         _CALBEZA.Log(_ThisApp, _CALBEZA.EventCode.General, _CALBEZA.AppLogin, "Monitoring " + _SetupInfo.FolderList[cnt].Folder);
                     }
                     catch (Exception ex)
