@@ -289,8 +289,8 @@ namespace _CALBEZA_Software
 				}
 
 				// Caps the pool that OnChanged queues files to, which limits how many files are
-				// processed at once.
-				ThreadPool.SetMaxThreads( 4, 8 );
+				// processed at once; the pool refuses a cap below the processor count.
+				ThreadPool.SetMaxThreads( Math.Max( 4, Environment.ProcessorCount ), Math.Max( 8, Environment.ProcessorCount ) );
 			}
 
 			#region Minimize window on startup if appropriate.

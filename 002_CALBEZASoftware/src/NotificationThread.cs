@@ -241,8 +241,8 @@ namespace _CALBEZA_Software
                 }
 
                 // Limits the pool to 4 worker and 8 I/O threads, which bounds how many ProcessFile
-                // calls run at once.
-                ThreadPool.SetMaxThreads(4, 8);
+                // calls run at once; the pool refuses fewer threads than processors, so no fewer.
+                ThreadPool.SetMaxThreads(Math.Max(4, Environment.ProcessorCount), Math.Max(8, Environment.ProcessorCount));
             }
 
             bool logged_out = false;
