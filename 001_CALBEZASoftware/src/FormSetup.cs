@@ -127,6 +127,7 @@ namespace _CALBEZA_Software
                             listViewFolders.Items[i].SubItems[4].Text = formFolder.PluginDll;
                             _IsDirty = true;
                         }
+                        formFolder.Dispose();
                     }
                 }
             }
@@ -151,6 +152,7 @@ namespace _CALBEZA_Software
                 listViewFolders.Items.Add(newItem);
                 _IsDirty = true;
             }
+            formFolder.Dispose();
         }
 
         private void buttonDiscard_Click(object sender, EventArgs e)
